@@ -114,8 +114,8 @@ namespace MagicArmor
         /// </summary>
         private void BloodTPtoEny()
         {
-            // Does nothing while mounted or when there is no immediate enemy.
-            if (Agent.Main.ImmediateEnemy == null || Agent.Main.HasMount) return;
+            // Does nothing without a main agent, while mounted or when there is no immediate enemy.
+            if (Agent.Main == null || Agent.Main.ImmediateEnemy == null || Agent.Main.HasMount) return;
             if (!_TPEnable) return;
 
             Agent agentTarget = Agent.Main.ImmediateEnemy;
@@ -225,9 +225,9 @@ namespace MagicArmor
             blow.WeaponRecord = default(BlowWeaponRecord);
             blow.WeaponRecord.WeaponFlags = blow.WeaponRecord.WeaponFlags | WeaponFlags.AffectsArea | WeaponFlags.Burning;
             blow.MissileRecord.IsValid = true;
-            blow.MissileRecord.CurrentPosition = blow.Position;
+            blow.MissileRecord.CurrentPosition = victim.GetEyeGlobalPosition();
             blow.MissileRecord.MissileItemKind = 67109974;
-            blow.MissileRecord.StartingPosition = blow.Position;
+            blow.MissileRecord.StartingPosition = victim.GetEyeGlobalPosition();
             blow.MissileRecord.WeaponFlags = blow.WeaponRecord.WeaponFlags;
             blow.StrikeType = StrikeType.Invalid;
             blow.DamageType = DamageTypes.Blunt;

@@ -168,7 +168,8 @@ namespace TaleWorlds.MountAndBlade
 
         /// <summary>
         /// Takes the blow's damage off Health and reports the hit to each behaviour of the mission,
-        /// with the agent whose Index owns the blow as affector.
+        /// with the agent whose Index owns the blow as affector. A player left with no health is
+        /// removed: Agent.Main becomes null.
         /// </summary>
         public void RegisterBlow(Blow blow)
         {
@@ -180,6 +181,7 @@ namespace TaleWorlds.MountAndBlade
             {
                 behaviour.OnScoreHit(this, affector, weaponKind, false, blow.InflictedDamage, blow.MovementSpeedDamageModifier, hitDistance, blow.AttackType, 0f, 0);
             }
+            if (Health <= 0f && Main == this) Main = null;
         }
     }
 

@@ -90,12 +90,14 @@ namespace MagicArmor.Tests
         [InlineData("mounted")]
         [InlineData("no cape")]
         [InlineData("no enemy")]
-        public void QMovesNothingMountedWithoutCapeOrEnemy(string situation)
+        [InlineData("dead")]
+        public void QMovesNothingMountedDeadWithoutCapeOrEnemy(string situation)
         {
             string[] worn = situation == "no cape" ? TestGame.FullSet.Take(4).ToArray() : TestGame.FullSet;
             var (mission, player, _) = TestGame.StartBattle(MissionTeamAITypeEnum.FieldBattle, worn);
             player.HasMount = situation == "mounted";
             if (situation == "no enemy") player.ImmediateEnemy = null;
+            if (situation == "dead") player.RegisterBlow(new Blow(player.ImmediateEnemy.Index) { InflictedDamage = 200 });
 
             mission.Tick(0.016f, InputKey.Q);
 

@@ -36,9 +36,9 @@ namespace MagicArmor
         /// </summary>
         private bool _TPEnable = false;
 
-        public ArmorLogic(ConfigParam skills)
+        public ArmorLogic(ConfigParam config)
         {
-            this.config = skills;
+            this.config = config;
         }
 
         /// <summary>
@@ -73,25 +73,25 @@ namespace MagicArmor
                     _initialized = true;
                     this.Initialize();
                 
-                    Equipment _myEquipment = Hero.MainHero.BattleEquipment;
+                    Equipment myEquipment = Hero.MainHero.BattleEquipment;
                     // Bit mask of matching worn pieces: body 1, head 2, cape 4, legs 8, gloves 16.
                     // For example, body plus cape gives 5 (binary 101).
                     int nPieces = 0;
-                    if(_myEquipment != null)
+                    if(myEquipment != null)
                     {
-                        var armorPiece = _myEquipment.GetEquipmentFromSlot(EquipmentIndex.Body);
-                        var headPiece = _myEquipment.GetEquipmentFromSlot(EquipmentIndex.Head);
-                        var HandsPiece = _myEquipment.GetEquipmentFromSlot(EquipmentIndex.Gloves);
-                        var legPiece = _myEquipment.GetEquipmentFromSlot(EquipmentIndex.Leg);
-                        var CapePiece = _myEquipment.GetEquipmentFromSlot(EquipmentIndex.Cape);
+                        var armorPiece = myEquipment.GetEquipmentFromSlot(EquipmentIndex.Body);
+                        var headPiece = myEquipment.GetEquipmentFromSlot(EquipmentIndex.Head);
+                        var handsPiece = myEquipment.GetEquipmentFromSlot(EquipmentIndex.Gloves);
+                        var legPiece = myEquipment.GetEquipmentFromSlot(EquipmentIndex.Leg);
+                        var capePiece = myEquipment.GetEquipmentFromSlot(EquipmentIndex.Cape);
 
                         // Matching is by display name, so the config strings must equal the item
                         // names exactly.
                         if(!armorPiece.IsEmpty) if( armorPiece.Item.Name.ToString() == config.Armor) nPieces = ++nPieces;
                         if(!headPiece.IsEmpty) if(headPiece.Item.Name.ToString() == config.Head) nPieces += 2;
-                        if(!CapePiece.IsEmpty) if(CapePiece.Item.Name.ToString() == config.Cape) nPieces += 4;
+                        if(!capePiece.IsEmpty) if(capePiece.Item.Name.ToString() == config.Cape) nPieces += 4;
                         if(!legPiece.IsEmpty) if(legPiece.Item.Name.ToString() == config.Legs) nPieces += 8;
-                        if(!HandsPiece.IsEmpty) if(HandsPiece.Item.Name.ToString() == config.Gloves) nPieces += 16;
+                        if(!handsPiece.IsEmpty) if(handsPiece.Item.Name.ToString() == config.Gloves) nPieces += 16;
                     }
                     
                     // With no matching piece the agent is left untouched.

@@ -9,15 +9,15 @@ namespace MagicArmor
     /// </summary>
     public class LogHelper
     {
-        public static void WriteToFile(string errorMessage, string className, string optioPath="*")
+        public static void WriteToFile(string errorMessage, string className, string optionPath="*")
         {
             DateTime mydate = DateTime.Now;
             string thedate = string.Format("{0:yyyy-MM-dd}", mydate);
             string strLogText = string.Format("MW_{0}.log", thedate);
             strLogText = strLogText.Replace("/", "-");
             // The directory is fixed by the first call that passes a path. Later calls keep that
-            // path whatever optioPath they pass.
-            if (thePath == "*") thePath = optioPath;
+            // path whatever optionPath they pass.
+            if (thePath == "*") thePath = optionPath;
             string thefile = string.Format("{0}{1}", thePath, strLogText);
 
             if (!Directory.Exists(thePath))

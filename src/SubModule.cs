@@ -58,7 +58,7 @@ namespace MagicArmor
             // time.
             mission.AddMissionBehaviour(new ArmorLogic(config));
 
-            CheckInvotory(bWpnOk);
+            CheckInventory(bWpnOk);
 
             if(config.DebugOutput) LogHelper.WriteToFile("Enjoy !!", "<< Mission start >>");
         }
@@ -102,9 +102,9 @@ namespace MagicArmor
         /// piece is never added twice, because GotIt stops any further count or grant for that
         /// name.
         /// </summary>
-        private void CheckInvotory(bool bArmorok)
+        private void CheckInventory(bool bArmorok)
         {
-            AllItemInfo myWeapon = null;
+            AllItemInfo myItem = null;
             int nFound=0;
 
             List<ArmorPieces> ArmorParts = new List<ArmorPieces>
@@ -148,11 +148,11 @@ namespace MagicArmor
             {
                 if (!bArmorok)
                 {
-                    Equipment _myEquipment = Hero.MainHero.BattleEquipment;
+                    Equipment myEquipment = Hero.MainHero.BattleEquipment;
                     // Scans slot indices 5 through 9 of the battle equipment.
                     for (int i = 5; i < 10; i++)
                     {
-                        EquipmentElement currentEquipmentElement = _myEquipment.GetEquipmentFromSlot((EquipmentIndex)i);
+                        EquipmentElement currentEquipmentElement = myEquipment.GetEquipmentFromSlot((EquipmentIndex)i);
 
                         if (!currentEquipmentElement.IsEmpty)
                         {
@@ -182,13 +182,13 @@ namespace MagicArmor
                     // A name that matches no item is never granted, and it is skipped silently.
                     foreach (ItemObject itemObject in ItemObject.All)
                     {
-                        myWeapon = new AllItemInfo(itemObject.Name.ToString(), itemObject);
+                        myItem = new AllItemInfo(itemObject.Name.ToString(), itemObject);
                         foreach (var item in ArmorParts)
-                            if (myWeapon.name == item.Name && item.GotIt == false)
+                            if (myItem.name == item.Name && item.GotIt == false)
                             {
-                                if (config.DebugOutput) LogHelper.WriteToFile(">>" + myWeapon.name, "Add Armor");
-                                Hero.MainHero.PartyBelongedTo.ItemRoster.AddToCounts(myWeapon.item, 1, true); //one
-                                InformationManager.DisplayMessage(new InformationMessage(string.Format("Armor added : " + myWeapon.name)));
+                                if (config.DebugOutput) LogHelper.WriteToFile(">>" + myItem.name, "Add Armor");
+                                Hero.MainHero.PartyBelongedTo.ItemRoster.AddToCounts(myItem.item, 1, true); //one
+                                InformationManager.DisplayMessage(new InformationMessage(string.Format("Armor added : " + myItem.name)));
                                 item.GotIt = true;
                                 nFound++;
                             }

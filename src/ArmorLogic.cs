@@ -87,7 +87,7 @@ namespace MagicArmor
 
                         // Matching is by display name, so the config strings must equal the item
                         // names exactly.
-                        if(!armorPiece.IsEmpty) if( armorPiece.Item.Name.ToString() == config.Armor) nPieces = ++nPieces;
+                        if(!armorPiece.IsEmpty) if( armorPiece.Item.Name.ToString() == config.Armor) nPieces += 1;
                         if(!headPiece.IsEmpty) if(headPiece.Item.Name.ToString() == config.Head) nPieces += 2;
                         if(!capePiece.IsEmpty) if(capePiece.Item.Name.ToString() == config.Cape) nPieces += 4;
                         if(!legPiece.IsEmpty) if(legPiece.Item.Name.ToString() == config.Legs) nPieces += 8;
@@ -167,7 +167,7 @@ namespace MagicArmor
                     // 31 means all five bits are set. Any missing piece gives health only.
                     if (Pieces == 31)
                     {
-                       InformationManager.DisplayMessage(new InformationMessage(string.Format("Demonic armor bonus : Activated Mission : " + Mission.Current.MissionTeamAIType.ToString())));
+                       InformationManager.DisplayMessage(new InformationMessage("Demonic armor bonus : Activated Mission : " + Mission.Current.MissionTeamAIType.ToString()));
                         _ArmorEnabled = true;
                         Skeleton agentSkeleton = Agent.Main.AgentVisuals.GetSkeleton();
                         // Effect is a config switch. The reflection is enabled whether or not the

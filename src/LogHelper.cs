@@ -11,8 +11,7 @@ namespace MagicArmor
     {
         public static void WriteToFile(string errorMessage, string className, string optionPath="*")
         {
-            DateTime mydate = DateTime.Now;
-            string thedate = string.Format("{0:yyyy-MM-dd}", mydate);
+            string thedate = string.Format("{0:yyyy-MM-dd}", DateTime.Now);
             string strLogText = string.Format("MW_{0}.log", thedate);
             strLogText = strLogText.Replace("/", "-");
             // The directory is fixed by the first call that passes a path. Later calls keep that
